@@ -1,0 +1,80 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using UnityEngine;
+
+/// <summary>
+/// Runs a shell command and returns its output.
+/// </summary>
+public static class CommandLine
+{
+	#region Public Methods
+
+	/// <summary>
+	/// Runs on a background thread, so the callback also runs off Unity's main thread, where Unity
+	/// API calls are not allowed.
+	/// </summary>
+	public static void ExecuteCommandAsync(string command, Action<string> callback = null, ThreadPriority threadPriority = ThreadPriority.AboveNormal)
+	{
+		var thread      = new Thread
+		(
+			() =>
+			{
+				var commandResult = ExecuteCommandSync(command);
+				if (callback != null)
+				{
+					callback(commandResult);
+				}
+			}
+		);
+
+		// A background thread does not keep the process alive when the game quits.
+		thread.IsBackground = true;
+		thread.Priority     = threadPriority;
+		thread.Start();
+	}
+
+	public static string ExecuteCommandSync(string command)
+	{
+		ProcessStartInfo startInfo;
+		if (Application.platform == RuntimePlatform.WindowsEditor  ||  Application.platform == RuntimePlatform.WindowsPlayer  ||  Application.platform == RuntimePlatform.WindowsWebPlayer  ||  Application.platform == RuntimePlatform.WP8Player)
+		{
+			startInfo = new ProcessStartInfo("cmd", "/c " + command);
+		}
+		else
+		{
+			// The command is wrapped in single quotes, so any single quote inside the command ends
+			// the quoted argument early.
+			startInfo = new ProcessStartInfo("bash", "-c '" + command + "'");
+		}
+
+		startInfo.RedirectStandardOutput    = true;
+		startInfo.RedirectStandardError     = true;
+		startInfo.UseShellExecute           = false;
+		startInfo.CreateNoWindow            = true;
+
+		var proc            = new Process();
+		proc.StartInfo      = startInfo;
+		proc.Start();
+		// Both streams are read only after the process exits, so large output can fill the pipe
+		// buffer and block the process before it ends.
+		proc.WaitForExit();
+
+		// Returns stderr if it has any text, else stdout, else the exit code as text.
+		var output          = proc.StandardError.ReadToEnd();
+
+		if (String.IsNullOrEmpty(output))
+		{
+			output = proc.StandardOutput.ReadToEnd();
+		}
+
+		if (String.IsNullOrEmpty(output))
+		{
+			output = proc.ExitCode.ToString();
+		}
+
+		return output;
+	}
+
+	#endregion
+}
