@@ -43,9 +43,10 @@ public static class CommandLine
 		}
 		else
 		{
-			// The command is wrapped in single quotes, so any single quote inside the command ends
-			// the quoted argument early.
-			startInfo = new ProcessStartInfo("bash", "-c '" + command + "'");
+			// The command goes to bash as one argument, whatever quotes or spaces it holds.
+			startInfo = new ProcessStartInfo("bash");
+			startInfo.ArgumentList.Add("-c");
+			startInfo.ArgumentList.Add(command);
 		}
 
 		startInfo.RedirectStandardOutput    = true;
@@ -56,16 +57,18 @@ public static class CommandLine
 		var proc            = new Process();
 		proc.StartInfo      = startInfo;
 		proc.Start();
-		// Both streams are read only after the process exits, so large output can fill the pipe
-		// buffer and block the process before it ends.
+		// Both streams are read while the process runs, so large output never fills a pipe and
+		// blocks the process before it ends.
+		var errorRead       = proc.StandardError.ReadToEndAsync();
+		var standardOutput  = proc.StandardOutput.ReadToEnd();
 		proc.WaitForExit();
 
 		// Returns stderr if it has any text, else stdout, else the exit code as text.
-		var output          = proc.StandardError.ReadToEnd();
+		var output          = errorRead.Result;
 
 		if (String.IsNullOrEmpty(output))
 		{
-			output = proc.StandardOutput.ReadToEnd();
+			output = standardOutput;
 		}
 
 		if (String.IsNullOrEmpty(output))

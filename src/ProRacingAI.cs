@@ -407,8 +407,8 @@ public class ProRacingAI
         float dt = Time.fixedTime - lastFixedTime;
         lastFixedTime = Time.fixedTime;
         timeSinceRaceStart += dt;
-        // The velocity comes from the change in position, not from rigidbody.velocity, so a
-        // teleport shows up as one large spike. _Teleport does not reset lastPosition.
+        // The velocity comes from the change in position, not from rigidbody.velocity; _Teleport
+        // resets lastPosition so that a jump does not show up as speed.
         Vector3 velocity = (transform.position - lastPosition) / dt;
         lastPosition = transform.position;
         // This uses the public overload, so a subclass override of _CalculateTrackPercentage is
@@ -616,6 +616,7 @@ public class ProRacingAI
         _trackPercentage = -1;
         transform.position = position;
         transform.rotation = rotation;
+        lastPosition = position;
         rigidbody.velocity = velocity;
         rigidbody.angularVelocity = angularVelocity;
         rigidbody.WakeUp();
@@ -1215,12 +1216,12 @@ public class ProRacingAI
             input.throttle = 1f;
             input.brake = 0f;
         }
-        else if (acceleration >= vehicleInformation.currentSpeed && vehicleInformation.currentSpeed < coasting)
+        else if (vehicleInformation.currentSpeed < coasting)
         {
             input.brake = 0f;
             input.throttle = Mathf.Lerp(1f, 0.0f, Mathf.InverseLerp(acceleration, coasting, vehicleInformation.currentSpeed));
         }
-        else if (coasting >= vehicleInformation.currentSpeed && vehicleInformation.currentSpeed < deceleration)
+        else if (vehicleInformation.currentSpeed < deceleration)
         {
             input.throttle = 0f;
             input.brake = Mathf.Lerp(0f, 1f, Mathf.InverseLerp(coasting, deceleration, vehicleInformation.currentSpeed));
