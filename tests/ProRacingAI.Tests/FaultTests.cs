@@ -19,9 +19,11 @@ public class FaultTests : SceneTest
 	[Fact]
 	public void DriveEasesOffBelowAndBrakesInTheBandsAroundTheSafeSpeed()
 	{
-		ProRacingAI.InputParameters input = InputAt(CarOnTheStraight(), 0.95f * 40f);
+		Car car = CarOnTheStraight();
+		ProRacingAI.InputParameters input = InputAt(car, 0.95f * 40f);
 		Assert.Equal(2f / 3f, input.throttle, 3);
 		Assert.Equal(0f, input.brake);
+		Object.Destroy(car.gameObject);
 		input = InputAt(CarOnTheStraight(), 1.07f * 40f);
 		Assert.Equal(0f, input.throttle);
 		Assert.Equal(0.4f, input.brake, 3);

@@ -49,14 +49,20 @@ public abstract class SceneTest : IDisposable
 	}
 
 	/// <summary>
-	/// One fixed step of the AI with the car moved at speed along its heading.
+	/// One fixed step of the AI with the car moved at speed, slipAngle degrees right of its heading;
+	/// the other cars move along their headings at the same speed in the same step.
 	/// </summary>
-	protected static ProRacingAI.InputParameters InputAt(Car car, float speed)
+	protected static ProRacingAI.InputParameters InputAt(Car car, float speed, float slipAngle = 0f, params Car[] others)
 	{
 		Time.fixedTime += dt;
-		car.transform.position += car.transform.forward * speed * dt;
-		ProRacingAI.InputParameters input = new ProRacingAI.InputParameters();
-		car.ai.GetInput(input);
+		ProRacingAI.InputParameters input = null;
+		foreach (Car moved in new[] { car }.Concat(others))
+		{
+			moved.transform.position += Quaternion.Euler(0f, moved == car ? slipAngle : 0f, 0f) * moved.transform.forward * speed * dt;
+			ProRacingAI.InputParameters read = new ProRacingAI.InputParameters();
+			moved.ai.GetInput(read);
+			input = input ?? read;
+		}
 		return input;
 	}
 
