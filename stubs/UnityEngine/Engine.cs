@@ -20,12 +20,7 @@ namespace UnityEngine
 		public static float fixedTime { get; set; }
 	}
 
-	public enum RuntimePlatform
-	{
-		OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, OSXDashboardPlayer, WindowsWebPlayer, WindowsEditor,
-		IPhonePlayer, XBOX360, PS3, Android, NaCl, LinuxPlayer, FlashPlayer, LinuxEditor, WebGLPlayer, MetroPlayerX86,
-		WSAPlayerX86, MetroPlayerX64, WSAPlayerX64, MetroPlayerARM, WSAPlayerARM, WP8Player,
-	}
+	public enum RuntimePlatform { OSXPlayer, WindowsPlayer, WindowsWebPlayer, WindowsEditor, LinuxPlayer, WP8Player }
 
 	public static class Application
 	{
@@ -53,10 +48,8 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static readonly List<DrawnLine> lines = new List<DrawnLine>();
-		public static readonly List<string> errors = new List<string>();
 
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { lines.Add(new DrawnLine { start = start, end = end, color = color }); }
-		public static void LogError(object message) { errors.Add(message.ToString()); }
 	}
 
 	public static class Gizmos

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
-		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 	}
 
 	public struct Vector3
@@ -22,7 +21,6 @@ namespace UnityEngine
 		public float z;
 
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-		public Vector3(float x, float y) : this(x, y, 0f) {}
 
 		public static Vector3 zero      { get { return new Vector3(0f, 0f, 0f); } }
 		public static Vector3 one       { get { return new Vector3(1f, 1f, 1f); } }
@@ -31,7 +29,6 @@ namespace UnityEngine
 		public static Vector3 left      { get { return new Vector3(-1f, 0f, 0f); } }
 		public static Vector3 right     { get { return new Vector3(1f, 0f, 0f); } }
 		public static Vector3 forward   { get { return new Vector3(0f, 0f, 1f); } }
-		public static Vector3 back      { get { return new Vector3(0f, 0f, -1f); } }
 
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
@@ -55,8 +52,6 @@ namespace UnityEngine
 		public static Vector3 Cross(Vector3 a, Vector3 b) { return From(N.Vector3.Cross(a.ToNumerics(), b.ToNumerics())); }
 		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * Mathf.Clamp01(t); }
-		public static Vector3 Min(Vector3 a, Vector3 b) { return From(N.Vector3.Min(a.ToNumerics(), b.ToNumerics())); }
-		public static Vector3 Max(Vector3 a, Vector3 b) { return From(N.Vector3.Max(a.ToNumerics(), b.ToNumerics())); }
 
 		/// <summary>
 		/// Unsigned angle in degrees; 0 when either vector is zero, as in Unity.
@@ -85,7 +80,6 @@ namespace UnityEngine
 		public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
 		public override bool Equals(object other) { return other is Vector3 && this == (Vector3)other; }
 		public override int GetHashCode() { return ToNumerics().GetHashCode(); }
-		public override string ToString() { return string.Format("({0:F2}, {1:F2}, {2:F2})", x, y, z); }
 	}
 
 	public struct Quaternion
@@ -140,8 +134,6 @@ namespace UnityEngine
 
 		public static Quaternion operator *(Quaternion a, Quaternion b) { return From(N.Quaternion.Concatenate(b.ToNumerics(), a.ToNumerics())); }
 		public static Vector3 operator *(Quaternion q, Vector3 v) { return Vector3.From(N.Vector3.Transform(v.ToNumerics(), q.ToNumerics())); }
-
-		public override string ToString() { return string.Format("({0:F3}, {1:F3}, {2:F3}, {3:F3})", x, y, z, w); }
 	}
 
 	public static class Mathf
@@ -209,7 +201,6 @@ namespace UnityEngine
 
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.extents = size * 0.5f; }
 
-		public Vector3 size { get { return extents * 2f; } }
 		public Vector3 min { get { return center - extents; } }
 		public Vector3 max { get { return center + extents; } }
 

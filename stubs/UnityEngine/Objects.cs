@@ -146,30 +146,18 @@ namespace UnityEngine
 		public T GetComponent<T>() { return GetComponents<T>().FirstOrDefault(); }
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
 
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
 		/// <summary>
-		/// Calls the method of that name, of any access, on each component; with RequireReceiver, a
-		/// message that no component takes is an error, as Unity logs it.
+		/// Calls the method of that name, of any access, on each component.
 		/// </summary>
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
-			bool received = false;
 			foreach (Component c in components.ToArray())
 			{
 				MethodInfo method = Serialization.FindMethod(c.GetType(), methodName, 1) ?? Serialization.FindMethod(c.GetType(), methodName, 0);
 				if (method != null)
 				{
 					method.Invoke(c, method.GetParameters().Length == 1 ? new object[] { value } : null);
-					received = true;
 				}
-			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
 		}
 	}
@@ -178,11 +166,9 @@ namespace UnityEngine
 	{
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
-		public string tag { get { return gameObject.tag; } }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-		public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
 	}
 
 	/// <summary>
@@ -195,26 +181,21 @@ namespace UnityEngine
 		public Transform parent { get; set; }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 	}
 
-	public class Behaviour : Component
-	{
-		public bool enabled { get; set; } = true;
-	}
+	public class Behaviour : Component {}
 
 	public class MonoBehaviour : Behaviour {}
 
 	public class Rigidbody : Component
 	{
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }
-		public bool isSleeping { get; private set; }
-
-		public void WakeUp() { isSleeping = false; }
-		public void Sleep() { isSleeping = true; }
+		/// <summary>
+		/// Nothing sleeps in the stand-in's physics.
+		/// </summary>
+		public void WakeUp() {}
 	}
 
 	public abstract class Collider : Component

@@ -142,25 +142,28 @@ public class JobTests : SceneTest
 	[Fact]
 	public void AvoidanceMethodsReactToTaggedObstaclesAndToRaycastLayers()
 	{
-		Func<CollisionAvoidanceParameters.AvoidanceMethod, ProRacingAI.InputParameters> run = method => Measure(car =>
+		Func<CollisionAvoidanceParameters.AvoidanceMethod, int, ProRacingAI.InputParameters> run = (method, layer) => Measure(car =>
 		{
 			GameObject obstacle = new GameObject("Obstacle");
 			obstacle.tag = "Obstacle";
-			obstacle.layer = 8;
+			obstacle.layer = layer;
 			obstacle.AddComponent<BoxCollider>().size = new Vector3(6f, 2f, 2f);
 			obstacle.transform.position = car.ai.racingLine.GetNode(0.1f + 15f / car.ai.racingLine.trackLength).position;
 			car.ai.aiParameters.collisionAvoidance.method = method;
 			car.ai.aiParameters.collisionAvoidance.distanceParameters.obstaclesTag = "Obstacle";
 			car.ai.aiParameters.collisionAvoidance.raycastParameters.otherObstaclesLayers = 1 << 8;
+			// A car ahead on the vehicles' layer is met with the front vehicles' reaction, here none.
+			car.ai.aiParameters.collisionAvoidance.raycastParameters.otherVehiclesLayers = 1 << 9;
+			car.ai.aiParameters.collisionAvoidance.raycastParameters.frontVehicles = new RaycastCollisionAvoidanceBehaviour(4f, 25f, 0f, 0f, 0f, 0f, 0f, 0f);
 			car.ai.Init(car.GetComponent<Rigidbody>());
 		}, 8f, 0f, 25);
-		ProRacingAI.InputParameters none = run(CollisionAvoidanceParameters.AvoidanceMethod.None);
+		ProRacingAI.InputParameters none = run(CollisionAvoidanceParameters.AvoidanceMethod.None, 8);
 		Assert.Empty(Debug.lines);
-		ProRacingAI.InputParameters distances = run(CollisionAvoidanceParameters.AvoidanceMethod.Distances);
+		ProRacingAI.InputParameters distances = run(CollisionAvoidanceParameters.AvoidanceMethod.Distances, 8);
 		Assert.Empty(Debug.lines);
-		ProRacingAI.InputParameters raycasts = run(CollisionAvoidanceParameters.AvoidanceMethod.Raycasts);
+		ProRacingAI.InputParameters raycasts = run(CollisionAvoidanceParameters.AvoidanceMethod.Raycasts, 8);
 		Assert.Contains(Debug.lines, l => l.color.Equals(Color.red));
-		ProRacingAI.InputParameters both = run(CollisionAvoidanceParameters.AvoidanceMethod.Both);
+		ProRacingAI.InputParameters both = run(CollisionAvoidanceParameters.AvoidanceMethod.Both, 8);
 		Assert.Equal(new[] { 1f, 0f }, new[] { none.throttle, none.brake });
 		Assert.InRange(none.steering, -0.01f, 0.01f);
 		// The distance method steers aside; the rays ease off.
@@ -169,6 +172,10 @@ public class JobTests : SceneTest
 		Assert.InRange(raycasts.brake, 0.01f, 0.5f);
 		Assert.InRange(raycasts.steering, -0.01f, 0.01f);
 		Assert.True(Mathf.Abs(both.steering) > 0.03f && both.throttle < 1f);
+		Debug.lines.Clear();
+		ProRacingAI.InputParameters vehicle = run(CollisionAvoidanceParameters.AvoidanceMethod.Raycasts, 9);
+		Assert.Contains(Debug.lines, l => l.color.Equals(Color.red));
+		Assert.Equal(new[] { 1f, 0f }, new[] { vehicle.throttle, vehicle.brake });
 	}
 
 	[Fact]
