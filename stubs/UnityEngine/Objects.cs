@@ -1,7 +1,6 @@
 // A stand-in for the Unity engine: the scene, its objects and components, and the attributes that
 // the project uses. The scene is the list of GameObjects made and not destroyed.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -39,7 +38,6 @@ namespace UnityEngine
 			return aNull || bNull ? aNull && bNull : ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return o != null; }
 		public override bool Equals(object other) { return ReferenceEquals(this, other); }
 		public override int GetHashCode() { return RuntimeHelpers.GetHashCode(this); }
 
@@ -71,14 +69,14 @@ namespace UnityEngine
 			if (go != null)
 			{
 				GameObject.scene.Remove(go);
+				foreach (GameObject child in GameObject.scene.Where(g => ReferenceEquals(g.transform.parent, go.transform)).ToList())
+				{
+					Destroy(child);
+				}
 				go.destroyed = true;
 				foreach (Component c in go.components)
 				{
 					c.destroyed = true;
-				}
-				foreach (GameObject child in GameObject.scene.Where(g => g.transform.parent == go.transform).ToList())
-				{
-					Destroy(child);
 				}
 			}
 			else if (obj is Component)
