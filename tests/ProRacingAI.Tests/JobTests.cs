@@ -142,21 +142,26 @@ public class JobTests : SceneTest
 	[Fact]
 	public void AvoidanceMethodsReactToTaggedObstaclesAndToRaycastLayers()
 	{
-		Func<CollisionAvoidanceParameters.AvoidanceMethod, int, ProRacingAI.InputParameters> run = (method, layer) => Measure(car =>
+		Func<CollisionAvoidanceParameters.AvoidanceMethod, int, ProRacingAI.InputParameters> run = (method, layer) =>
 		{
-			GameObject obstacle = new GameObject("Obstacle");
-			obstacle.tag = "Obstacle";
-			obstacle.layer = layer;
-			obstacle.AddComponent<BoxCollider>().size = new Vector3(6f, 2f, 2f);
-			obstacle.transform.position = car.ai.racingLine.GetNode(0.1f + 15f / car.ai.racingLine.trackLength).position;
-			car.ai.aiParameters.collisionAvoidance.method = method;
-			car.ai.aiParameters.collisionAvoidance.distanceParameters.obstaclesTag = "Obstacle";
-			car.ai.aiParameters.collisionAvoidance.raycastParameters.otherObstaclesLayers = 1 << 8;
-			// A car ahead on the vehicles' layer is met with the front vehicles' reaction, here none.
-			car.ai.aiParameters.collisionAvoidance.raycastParameters.otherVehiclesLayers = 1 << 9;
-			car.ai.aiParameters.collisionAvoidance.raycastParameters.frontVehicles = new RaycastCollisionAvoidanceBehaviour(4f, 25f, 0f, 0f, 0f, 0f, 0f, 0f);
-			car.ai.Init(car.GetComponent<Rigidbody>());
-		}, 8f, 0f, 25);
+			ProRacingAI.InputParameters input = Measure(car =>
+			{
+				GameObject obstacle = new GameObject("Obstacle");
+				obstacle.tag = "Obstacle";
+				obstacle.layer = layer;
+				obstacle.AddComponent<BoxCollider>().size = new Vector3(6f, 2f, 2f);
+				obstacle.transform.position = car.ai.racingLine.GetNode(0.1f + 15f / car.ai.racingLine.trackLength).position;
+				car.ai.aiParameters.collisionAvoidance.method = method;
+				car.ai.aiParameters.collisionAvoidance.distanceParameters.obstaclesTag = "Obstacle";
+				car.ai.aiParameters.collisionAvoidance.raycastParameters.otherObstaclesLayers = 1 << 8;
+				// A car ahead on the vehicles' layer is met with the front vehicles' reaction, here none.
+				car.ai.aiParameters.collisionAvoidance.raycastParameters.otherVehiclesLayers = 1 << 9;
+				car.ai.aiParameters.collisionAvoidance.raycastParameters.frontVehicles = new RaycastCollisionAvoidanceBehaviour(4f, 25f, 0f, 0f, 0f, 0f, 0f, 0f);
+				car.ai.Init(car.GetComponent<Rigidbody>());
+			}, 8f, 0f, 25);
+			UnityEngine.Object.Destroy(GameObject.FindGameObjectsWithTag("Obstacle")[0]);
+			return input;
+		};
 		ProRacingAI.InputParameters none = run(CollisionAvoidanceParameters.AvoidanceMethod.None, 8);
 		Assert.Empty(Debug.lines);
 		ProRacingAI.InputParameters distances = run(CollisionAvoidanceParameters.AvoidanceMethod.Distances, 8);
