@@ -41,7 +41,7 @@ public class BaseRacingLine : MonoBehaviour {
 	/// </summary>
 	public RacingLineNode GetNode(float relativePosition) {
 		float[] distances = _GetDistances();
-		float distance = _Wrap(relativePosition) * trackLength;
+		float distance = _Wrap(relativePosition) * distances[_nodes.Count];
 		int index = 0;
 		while (index < _nodes.Count - 1 && distances[index + 1] <= distance) {
 			index++;

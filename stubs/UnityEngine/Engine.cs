@@ -113,7 +113,7 @@ namespace UnityEngine
 
 		static readonly HashSet<Tuple<Collider, Collider>> overlapping = new HashSet<Tuple<Collider, Collider>>();
 
-		static IEnumerable<Collider> Colliders()
+		static List<Collider> Colliders()
 		{
 			return GameObject.scene.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider>()).ToList();
 		}
@@ -174,7 +174,7 @@ namespace UnityEngine
 			{
 				r.position += r.velocity * step;
 			}
-			List<Collider> colliders = Colliders().ToList();
+			List<Collider> colliders = Colliders();
 			HashSet<Tuple<Collider, Collider>> now = new HashSet<Tuple<Collider, Collider>>();
 			foreach (Collider trigger in colliders.Where(c => c.isTrigger))
 			{
