@@ -76,6 +76,7 @@ public static class CommandLine
 			output = proc.ExitCode.ToString();
 		}
 
+		proc.Dispose();
 		return output;
 	}
 

@@ -33,6 +33,7 @@ public class ProRacingAI
     protected float lastFixedTime;
     protected InputParameters previousInput;
     protected List<Collider> detectedObstacles = new List<Collider>();
+    protected List<GameObject> racingLineObjects = new List<GameObject>();
     protected float currentDisplacementOffset;
     protected float currentSpeedOffset;
     protected VehicleInformation vehicleInformation = new VehicleInformation();
@@ -207,7 +208,9 @@ public class ProRacingAI
     /// </summary>
     protected float _CalculateTrackPercentage(Vector3 position)
     {
-        return CalculateTrackPercentage(position, Vector3.zero, 0f);
+        // Any position, such as an obstacle's, is placed by its nearest node alone: the shortcut
+        // guard only holds for this car's own progress.
+        return nodeTree.FindNearest(position) * step;
     }
     protected virtual float _CalculateTrackPercentage(Vector3 position, Vector3 velocity, float dt)
     {
@@ -507,6 +510,12 @@ public class ProRacingAI
         {
             racingLineInformation.Clear();
         }
+        // The racing lines that an earlier Init loaded from files leave the scene.
+        foreach (GameObject racingLineObject in racingLineObjects)
+        {
+            UnityEngine.Object.Destroy(racingLineObject);
+        }
+        racingLineObjects.Clear();
         // Each racing line is built with a quarter of the vehicle length as its minimum
         // displacement.
         float minimumDisplacement = commonParameters.vehicleSize.z / 4f;
@@ -524,7 +533,9 @@ public class ProRacingAI
         {
             foreach (TextAsset racingLineFile in racingLineFiles)
             {
-                BaseRacingLine rr = BaseRacingLine.FromJson(racingLineFile.text, new GameObject(racingLineFile.name));
+                GameObject racingLineObject = new GameObject(racingLineFile.name);
+                racingLineObjects.Add(racingLineObject);
+                BaseRacingLine rr = BaseRacingLine.FromJson(racingLineFile.text, racingLineObject);
                 racingLineInformation.Add(new RacingLineInformation(rr, minimumDisplacement));
             }
         }
@@ -748,13 +759,15 @@ public class ProRacingAI
             if (_previousTrackPercentage >= 0f)
             {
                 // This is progress speed in lap fractions per second. For example, (0.5010 -
-                // 0.5000) / 0.02 = 0.05 per second. It stays 0 until two samples exist.
-                relativeVelocity = (this._trackPercentage - this._previousTrackPercentage) / vehicleInformation.dt;
+                // 0.5000) / 0.02 = 0.05 per second. The change is wrapped across the start line,
+                // so 0.9990 to 0.0010 counts as 0.0020. It stays 0 until two samples exist.
+                relativeVelocity = this._trackPercentage - this._previousTrackPercentage;
+                relativeVelocity = (relativeVelocity - Mathf.Round(relativeVelocity)) / vehicleInformation.dt;
             }
             // The look-ahead window scales with progress speed but never drops below a floor set
-            // by vehicle length. It is measured in lap fraction, as checkAheadPercentage is
-            // compared with distanceInTp.
-            float checkAheadPercentage = 3f * safetyDistanceBetweenCars * Mathf.Max(relativeVelocity, commonParameters.vehicleSize.z * 3.27f);
+            // by vehicle length, in metres per second over the track length. It is measured in lap
+            // fraction, as checkAheadPercentage is compared with distanceInTp.
+            float checkAheadPercentage = 3f * safetyDistanceBetweenCars * Mathf.Max(relativeVelocity, commonParameters.vehicleSize.z * 3.27f / racingLine.trackLength);
             foreach (VehicleInterface vehicleOfInterest in BaseCheckpointManager.instance.GetVehicles())
             {
                 if (vehicleOfInterest != null)
@@ -791,7 +804,8 @@ public class ProRacingAI
                         float relativeSpeedOfInterest = 0;
                         if (proRacingAI._previousTrackPercentage >= 0f)
                         {
-                            relativeSpeedOfInterest = (proRacingAI._trackPercentage - proRacingAI._previousTrackPercentage) / proRacingAI.vehicleInformation.dt;
+                            relativeSpeedOfInterest = proRacingAI._trackPercentage - proRacingAI._previousTrackPercentage;
+                            relativeSpeedOfInterest = (relativeSpeedOfInterest - Mathf.Round(relativeSpeedOfInterest)) / proRacingAI.vehicleInformation.dt;
                         }
                         // This is the time until the gap closes. A negative value means the gap is
                         // growing. Equal speeds divide by zero and give infinity or NaN, and both
@@ -921,8 +935,7 @@ public class ProRacingAI
                 {
                     if (!obstacle.gameObject.activeInHierarchy)
                         continue;
-                    // The single-argument overload passes dt = 0. If the shortcut guard triggers,
-                    // the obstacle's percentage then falls back to our own previous percentage.
+                    // The single-argument overload places the obstacle by its nearest node.
                     float obstacleTrackPercentage = CalculateTrackPercentage(obstacle.bounds.center);
                     float distanceInTp = obstacleTrackPercentage - trackPercentage;
                     if (distanceInTp < -0.5f)
@@ -933,11 +946,10 @@ public class ProRacingAI
                     {
                         distanceInTp = -1f + distanceInTp;
                     }
-                    // Extents are divided by the average track width but added to a length in
-                    // metres on the next line. The same obstacleSize is also used as a width
-                    // fraction further down.
+                    // The obstacle's size is a fraction of the average track width, for the lateral
+                    // clearance below; along the track its extents count in metres.
                     float obstacleSize = obstacle.bounds.extents.magnitude / racingLine.averageTrackWidth;
-                    float vehicleSizesTP = (0.5f * commonParameters.vehicleSize.z + obstacleSize) / racingLine.trackLength;
+                    float vehicleSizesTP = (0.5f * commonParameters.vehicleSize.z + obstacle.bounds.extents.magnitude) / racingLine.trackLength;
                     if (Mathf.Abs(distanceInTp) < vehicleSizesTP)
                     {
                         distanceInTp = 0;
@@ -951,9 +963,9 @@ public class ProRacingAI
                     if(r != null)
                     {
                         // For moving obstacles, the progress speed comes from where the obstacle
-                        // will be one frame later.
-                        vehicleSizesTP = CalculateTrackPercentage(obstacle.bounds.center + r.velocity * vehicleInformation.dt);
-                        relativeSpeedOfInterest = (vehicleSizesTP - obstacleTrackPercentage) / vehicleInformation.dt;
+                        // will be one frame later, wrapped across the start line.
+                        vehicleSizesTP = CalculateTrackPercentage(obstacle.bounds.center + r.velocity * vehicleInformation.dt) - obstacleTrackPercentage;
+                        relativeSpeedOfInterest = (vehicleSizesTP - Mathf.Round(vehicleSizesTP)) / vehicleInformation.dt;
                     }
                     float timeDistanceBetweenCars = distanceInTp / (relativeVelocity - relativeSpeedOfInterest);
                     RacingLineNode newTargetAux = nodes[nodeTree.FindNearest(obstacle.bounds.center)];
@@ -963,7 +975,7 @@ public class ProRacingAI
                     {
                         if (distanceInTp < checkAheadPercentage)
                         {
-                            vehicleSizesTP = Mathf.Lerp(0, overtakingSteeringOffset + obstacleSize + 0.5f * commonParameters.vehicleSize.x, Mathf.InverseLerp(checkAheadPercentage, 0f, distanceInTp));
+                            vehicleSizesTP = Mathf.Lerp(0, overtakingSteeringOffset + obstacleSize + 0.5f * commonParameters.vehicleSize.x / newTargetAux.trackWidth, Mathf.InverseLerp(checkAheadPercentage, 0f, distanceInTp));
                             if (displacementComparator <= vehicleSizesTP)
                             {
                                 if (otherDisplacement < 0.25f || otherDisplacement < targetDisplacement || otherDisplacement < currentDisplacement)
@@ -979,7 +991,7 @@ public class ProRacingAI
                         if (timeDistanceBetweenCars >= 0f && timeDistanceBetweenCars < safetyDistanceBetweenCars)
                         {
                             vehicleSizesTP = targetNode.maxSpeed;
-                            float minDistanceDisplacement = overtakingSteeringOffset + obstacleSize + 0.5f * commonParameters.vehicleSize.x;
+                            float minDistanceDisplacement = overtakingSteeringOffset + obstacleSize + 0.5f * commonParameters.vehicleSize.x / newTargetAux.trackWidth;
                             if (displacementComparator < minDistanceDisplacement)
                             {
                                 vehicleSizesTP = racingLine.trackLength * (relativeSpeedOfInterest + distanceInTp / safetyDistanceBetweenCars);
@@ -1046,7 +1058,11 @@ public class ProRacingAI
             float currentSpeed = commonParameters.vehicleSize.z * vehicleInformation.currentSpeed;
             sweepingAngle = sweepingAngle + sweepingSpeed * vehicleInformation.dt;
             // The loops wrap the phase into [0, angleDelta]. A zero ray count makes angleDelta
-            // infinite and disables this.
+            // infinite and disables this; with no spacing between rays there is no phase.
+            if (angleDelta <= 0f)
+            {
+                sweepingAngle = 0f;
+            }
             while (sweepingAngle > angleDelta)
             {
                 sweepingAngle = sweepingAngle - angleDelta;

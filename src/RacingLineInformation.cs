@@ -27,8 +27,9 @@ public class RacingLineInformation
 			nodes           = new List<RacingLineNode>();
 
 			// Positions run over [0, 1), so the node at 1 is never sampled again, since it would
-			// repeat the one at 0.
-			for (var relativePosition = 0f; relativePosition < 1f; relativePosition += step)
+			// repeat the one at 0. Each position is the node count times step, so rounding does not
+			// add up, and one within a hundredth of a step of 1 counts as 1.
+			for (var relativePosition = 0f; relativePosition < 1f - 0.01f * step; relativePosition = nodes.Count * step)
 			{
 				var node = racingLine.GetNode(relativePosition);
 				nodesVector.Add(node.position);

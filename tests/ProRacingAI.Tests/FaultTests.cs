@@ -1,4 +1,5 @@
 using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -54,5 +55,50 @@ public class FaultTests : SceneTest
 		car.ai.Respawn();
 		InputAt(car, 3f);
 		Assert.Equal(3f, car.ai.speed, 3);
+	}
+
+	/// <summary>
+	/// How far aside of the car's line the destination lies after 2 s at 5 m/s with a tagged 1 m
+	/// obstacle on the line that far ahead.
+	/// </summary>
+	static float SwerveForObstacle(float metresAhead)
+	{
+		Car car = CarAt(0.1f);
+		GameObject obstacle = new GameObject("Obstacle");
+		obstacle.tag = "Obstacle";
+		obstacle.AddComponent<BoxCollider>().size = Vector3.one;
+		obstacle.transform.position = car.ai.racingLine.GetNode(0.1f + metresAhead / car.ai.racingLine.trackLength).position;
+		car.ai.aiParameters.collisionAvoidance.method = CollisionAvoidanceParameters.AvoidanceMethod.Distances;
+		car.ai.aiParameters.collisionAvoidance.distanceParameters.obstaclesTag = "Obstacle";
+		car.ai.aiParameters.collisionAvoidance.distanceParameters.overtakingSteeringOffset = 0f;
+		car.ai.Init(car.GetComponent<Rigidbody>());
+		for (int i = 0; i < 100; i++)
+		{
+			InputAt(car, 5f);
+		}
+		car.ai.Draw();
+		DrawnLine destination = Gizmos.lines[Gizmos.lines.Count - 2];
+		Object.Destroy(car.gameObject);
+		Object.Destroy(obstacle);
+		return Mathf.Abs(Vector3.Dot(destination.end - destination.start, car.transform.right));
+	}
+
+	[Fact]
+	public void TaggedObstacleIsPassedByItsOwnPlaceAndByWidthsInTrackFractions()
+	{
+		// Half a lap away it is out of the window, shortcut guard or not.
+		Assert.InRange(SwerveForObstacle(0.5f * 620f), 0f, 0.1f);
+		// Ahead, the clearance is half the car's 1.7 m and the obstacle's 0.87 m extents.
+		Assert.InRange(SwerveForObstacle(25f), 1.5f, 1.85f);
+	}
+
+	[Fact]
+	public void RaycastsWithNoSweepAngleStillReturn()
+	{
+		Car car = CarAt(0.1f);
+		car.ai.aiParameters.collisionAvoidance.method = CollisionAvoidanceParameters.AvoidanceMethod.Raycasts;
+		car.ai.aiParameters.collisionAvoidance.raycastParameters.raycastSweepAngle = 0f;
+		car.ai.aiParameters.collisionAvoidance.raycastParameters.raycastSweepTime = 0f;
+		Assert.True(Task.Run(() => { InputAt(car, 5f); InputAt(car, 5f); }).Wait(5000));
 	}
 }
