@@ -135,10 +135,10 @@ public class ProRacingAI
     {
         get
         {
-            BaseRacingLine tmpRacingLine = racingLine;
-            if (tmpRacingLine != null)
+            BaseRacingLine currentLine = racingLine;
+            if (currentLine != null)
             {
-                return tmpRacingLine.trackLength;
+                return currentLine.trackLength;
             }
             return 0f;
         }
@@ -224,10 +224,10 @@ public class ProRacingAI
         // change or at startup, so the first sample is taken as it is.
         if (_previousTrackPercentage >= 0)
         {
-            float dps = Mathf.Abs(newTrackPercentage - _previousTrackPercentage);
-            // Mathf.Min(dps, 1 - dps) gives the shorter way round the loop, so crossing the start
+            float jump = Mathf.Abs(newTrackPercentage - _previousTrackPercentage);
+            // Mathf.Min(jump, 1 - jump) gives the shorter way round the loop, so crossing the start
             // line from about 0.99 to 0.01 is not mistaken for a shortcut.
-            if (!commonParameters.respawn.allowShortcuts && Mathf.Min(dps, 1 - dps) > 0.1f)
+            if (!commonParameters.respawn.allowShortcuts && Mathf.Min(jump, 1 - jump) > 0.1f)
             {
                 // When the nearest node jumps more than a tenth of the lap (measured both ways
                 // round, so 0.95 to 0.02 counts as 0.07), the jump is ignored and progress is
@@ -364,15 +364,15 @@ public class ProRacingAI
                 }
                 else
                 {
-                    Vector3 _P;
-                    Vector3 P = nodes[0].position;
-                    P.y = vehicleInformation.vehiclePosition.y;
+                    Vector3 previousPoint;
+                    Vector3 point = nodes[0].position;
+                    point.y = vehicleInformation.vehiclePosition.y;
                     for (int i = 1; i < count; i++)
                     {
-                        _P = P;
-                        P = nodes[i].position;
-                        P.y = vehicleInformation.vehiclePosition.y;
-                        Gizmos.DrawLine(_P, P);
+                        previousPoint = point;
+                        point = nodes[i].position;
+                        point.y = vehicleInformation.vehiclePosition.y;
+                        Gizmos.DrawLine(previousPoint, point);
                     }
                 }
 
@@ -523,10 +523,10 @@ public class ProRacingAI
         {
             // With no files assigned, every racing line object in the scene is used, in whatever
             // order the search returns them.
-            BaseRacingLine[] _racingLine = UnityEngine.Object.FindObjectsOfType(typeof(BaseRacingLine)) as BaseRacingLine[];
-            foreach (BaseRacingLine rr in _racingLine)
+            BaseRacingLine[] sceneRacingLines = UnityEngine.Object.FindObjectsOfType(typeof(BaseRacingLine)) as BaseRacingLine[];
+            foreach (BaseRacingLine sceneRacingLine in sceneRacingLines)
             {
-                racingLineInformation.Add(new RacingLineInformation(rr, minimumDisplacement));
+                racingLineInformation.Add(new RacingLineInformation(sceneRacingLine, minimumDisplacement));
             }
         }
         else
@@ -535,8 +535,8 @@ public class ProRacingAI
             {
                 GameObject racingLineObject = new GameObject(racingLineFile.name);
                 racingLineObjects.Add(racingLineObject);
-                BaseRacingLine rr = BaseRacingLine.FromJson(racingLineFile.text, racingLineObject);
-                racingLineInformation.Add(new RacingLineInformation(rr, minimumDisplacement));
+                BaseRacingLine fileRacingLine = BaseRacingLine.FromJson(racingLineFile.text, racingLineObject);
+                racingLineInformation.Add(new RacingLineInformation(fileRacingLine, minimumDisplacement));
             }
         }
         timeStuck = 0f;
@@ -811,19 +811,19 @@ public class ProRacingAI
                         // growing. Equal speeds divide by zero and give infinity or NaN, and both
                         // fail the range checks below.
                         float timeDistanceBetweenCars = distanceInTp / (relativeVelocity - relativeSpeedOfInterest);
-                        RacingLineNode newTargetAux;
+                        RacingLineNode otherNode;
                         float otherDisplacement;
                         // Vehicles that have not run Init yet have no rigidbody, so their spawn
                         // position is used instead.
                         if (proRacingAI.rigidbody != null)
                         {
-                            newTargetAux = nodes[nodeTree.FindNearest(proRacingAI.rigidbody.position)];
-                            otherDisplacement = newTargetAux.GetDisplacement(proRacingAI.rigidbody.position);
+                            otherNode = nodes[nodeTree.FindNearest(proRacingAI.rigidbody.position)];
+                            otherDisplacement = otherNode.GetDisplacement(proRacingAI.rigidbody.position);
                         }
                         else
                         {
-                            newTargetAux = nodes[nodeTree.FindNearest(proRacingAI.originalPosition)];
-                            otherDisplacement = newTargetAux.GetDisplacement(proRacingAI.originalPosition);
+                            otherNode = nodes[nodeTree.FindNearest(proRacingAI.originalPosition)];
+                            otherDisplacement = otherNode.GetDisplacement(proRacingAI.originalPosition);
                         }
                         float displacementComparator = Mathf.Abs(otherDisplacement - targetDisplacement);
                         if (distanceInTp >= 0)
@@ -831,7 +831,7 @@ public class ProRacingAI
                             // This is the lateral clearance needed to pass, as a fraction of track
                             // width: the overtaking offset plus half of both car widths divided by
                             // the local track width.
-                            float minDistanceDisplacement = overtakingSteeringOffset + 0.5f / newTargetAux.trackWidth * (commonParameters.vehicleSize.x + proRacingAI.commonParameters.vehicleSize.x);
+                            float minDistanceDisplacement = overtakingSteeringOffset + 0.5f / otherNode.trackWidth * (commonParameters.vehicleSize.x + proRacingAI.commonParameters.vehicleSize.x);
                             if (distanceInTp < checkAheadPercentage)
                             {
                                 // The reused variable now holds a lateral offset that grows from 0
@@ -880,7 +880,7 @@ public class ProRacingAI
                             // For a car behind, the clearance is the defending offset minus the
                             // combined half-widths. It is only positive when the defending offset
                             // is larger than the cars' footprint.
-                            float minDistanceDisplacement = defendingSteeringOffset - 0.5f / newTargetAux.trackWidth * (commonParameters.vehicleSize.x + proRacingAI.commonParameters.vehicleSize.x);
+                            float minDistanceDisplacement = defendingSteeringOffset - 0.5f / otherNode.trackWidth * (commonParameters.vehicleSize.x + proRacingAI.commonParameters.vehicleSize.x);
                             distanceInTp = Mathf.Abs(distanceInTp);
                             if (distanceInTp < checkAheadPercentage)
                             {
@@ -968,14 +968,14 @@ public class ProRacingAI
                         relativeSpeedOfInterest = (vehicleSizesTP - Mathf.Round(vehicleSizesTP)) / vehicleInformation.dt;
                     }
                     float timeDistanceBetweenCars = distanceInTp / (relativeVelocity - relativeSpeedOfInterest);
-                    RacingLineNode newTargetAux = nodes[nodeTree.FindNearest(obstacle.bounds.center)];
-                    float otherDisplacement = newTargetAux.GetDisplacement(obstacle.bounds.center);
+                    RacingLineNode otherNode = nodes[nodeTree.FindNearest(obstacle.bounds.center)];
+                    float otherDisplacement = otherNode.GetDisplacement(obstacle.bounds.center);
                     float displacementComparator = Mathf.Abs(otherDisplacement - targetDisplacement);
                     if (distanceInTp >= 0)
                     {
                         if (distanceInTp < checkAheadPercentage)
                         {
-                            vehicleSizesTP = Mathf.Lerp(0, overtakingSteeringOffset + obstacleSize + 0.5f * commonParameters.vehicleSize.x / newTargetAux.trackWidth, Mathf.InverseLerp(checkAheadPercentage, 0f, distanceInTp));
+                            vehicleSizesTP = Mathf.Lerp(0, overtakingSteeringOffset + obstacleSize + 0.5f * commonParameters.vehicleSize.x / otherNode.trackWidth, Mathf.InverseLerp(checkAheadPercentage, 0f, distanceInTp));
                             if (displacementComparator <= vehicleSizesTP)
                             {
                                 if (otherDisplacement < 0.25f || otherDisplacement < targetDisplacement || otherDisplacement < currentDisplacement)
@@ -991,7 +991,7 @@ public class ProRacingAI
                         if (timeDistanceBetweenCars >= 0f && timeDistanceBetweenCars < safetyDistanceBetweenCars)
                         {
                             vehicleSizesTP = targetNode.maxSpeed;
-                            float minDistanceDisplacement = overtakingSteeringOffset + obstacleSize + 0.5f * commonParameters.vehicleSize.x / newTargetAux.trackWidth;
+                            float minDistanceDisplacement = overtakingSteeringOffset + obstacleSize + 0.5f * commonParameters.vehicleSize.x / otherNode.trackWidth;
                             if (displacementComparator < minDistanceDisplacement)
                             {
                                 vehicleSizesTP = racingLine.trackLength * (relativeSpeedOfInterest + distanceInTp / safetyDistanceBetweenCars);
@@ -1054,7 +1054,7 @@ public class ProRacingAI
             }
             // Each ray's effect is scaled by its share of a half turn, so adding more rays lowers
             // each one's weight and the total stays about the same.
-            float relativeSpeed = angleDelta / 180f;
+            float rayWeight = angleDelta / 180f;
             float currentSpeed = commonParameters.vehicleSize.z * vehicleInformation.currentSpeed;
             sweepingAngle = sweepingAngle + sweepingSpeed * vehicleInformation.dt;
             // The loops wrap the phase into [0, angleDelta]. A zero ray count makes angleDelta
@@ -1077,12 +1077,12 @@ public class ProRacingAI
                 // The fan is centred on the vehicle's forward direction: angles run from -sweep/2
                 // plus the phase.
                 float angle = sweepingAngle + i * angleDelta - 0.5f * raycast.raycastSweepAngle;
-                Vector3 _forward = position + Quaternion.Euler(0f, angle, 0f) * transform.forward * raycast.raycastMaxDistance;
+                Vector3 rayEnd = position + Quaternion.Euler(0f, angle, 0f) * transform.forward * raycast.raycastMaxDistance;
                 if (raycast.raycastIgnoreSlope)
                 {
-                    _forward.y = position.y;
+                    rayEnd.y = position.y;
                 }
-                Vector3 forward = (_forward - position).normalized;
+                Vector3 forward = (rayEnd - position).normalized;
                 LayerMask mask = (int)raycast.otherVehiclesLayers | (int)raycast.otherObstaclesLayers;
                 RaycastHit hit;
                 if ((raycast.raycastRadius <= float.Epsilon && Physics.Raycast(position, forward, out hit, raycast.raycastMaxDistance, mask)) || (raycast.raycastRadius > float.Epsilon && Physics.SphereCast(position, raycast.raycastRadius, forward, out hit, raycast.raycastMaxDistance, mask)))
@@ -1091,11 +1091,10 @@ public class ProRacingAI
                     float distance = Vector3.Distance(position, hit.point);
                     float cosTheta = Vector3.Dot(vehicleInformation.rightDirection, forward);
                     float cosOmega = Vector3.Dot(vehicleInformation.forwardDirection, forward);
-                    // Despite the names, these are the absolute values of the cosines. The lateral
-                    // (theta) and forward (omega) parts weight the side and front-or-rear
-                    // behaviours.
-                    float sinTheta = Mathf.Abs(cosTheta);
-                    float sinOmega = Mathf.Abs(cosOmega);
+                    // The absolute cosines of the lateral (theta) and forward (omega) parts weight the
+                    // side and front-or-rear behaviours.
+                    float absCosTheta = Mathf.Abs(cosTheta);
+                    float absCosOmega = Mathf.Abs(cosOmega);
                     RaycastCollisionAvoidanceBehaviour minBehaviour;
                     RaycastCollisionAvoidanceBehaviour maxBehaviour;
                     // The hit counts as a vehicle only if its layer is in otherVehiclesLayers.
@@ -1127,9 +1126,9 @@ public class ProRacingAI
                     // For each behaviour, the value is the minDistance value up to minDistance,
                     // lerps toward the maxDistance value in between, and is 0 beyond maxDistance.
                     // The same pattern is repeated for brake and steering.
-                    float throttle = (sinOmega * (distance <= minBehaviour.minDistance ? minBehaviour.minDistanceThrottle : distance > minBehaviour.maxDistance ? 0f : Mathf.Lerp(minBehaviour.minDistanceThrottle, minBehaviour.maxDistanceThrottle, Mathf.InverseLerp(minBehaviour.minDistance, minBehaviour.maxDistance, distance))) + sinTheta * (distance <= maxBehaviour.minDistance ? maxBehaviour.minDistanceThrottle : distance > maxBehaviour.maxDistance ? 0f : Mathf.Lerp(maxBehaviour.minDistanceThrottle, maxBehaviour.maxDistanceThrottle, Mathf.InverseLerp(maxBehaviour.minDistance, maxBehaviour.maxDistance, distance)))) * relativeSpeed;
-                    float brake = (sinOmega * (distance <= minBehaviour.minDistance ? minBehaviour.minDistanceBrake : distance > minBehaviour.maxDistance ? 0f : Mathf.Lerp(minBehaviour.minDistanceBrake, minBehaviour.maxDistanceBrake, Mathf.InverseLerp(minBehaviour.minDistance, minBehaviour.maxDistance, distance))) + sinTheta * (distance <= maxBehaviour.minDistance ? maxBehaviour.minDistanceBrake : distance > maxBehaviour.maxDistance ? 0f : Mathf.Lerp(maxBehaviour.minDistanceBrake, maxBehaviour.maxDistanceBrake, Mathf.InverseLerp(maxBehaviour.minDistance, maxBehaviour.maxDistance, distance)))) * relativeSpeed;
-                    float steering = (Mathf.Sign(cosTheta) * sinOmega * (distance <= minBehaviour.minDistance ? minBehaviour.minDistanceSteer : distance > minBehaviour.maxDistance ? 0f : Mathf.Lerp(minBehaviour.minDistanceSteer, minBehaviour.maxDistanceSteer, Mathf.InverseLerp(minBehaviour.minDistance, minBehaviour.maxDistance, distance))) + cosTheta * (distance <= maxBehaviour.minDistance ? maxBehaviour.minDistanceSteer : distance > maxBehaviour.maxDistance ? 0f : Mathf.Lerp(maxBehaviour.minDistanceSteer, maxBehaviour.maxDistanceSteer, Mathf.InverseLerp(maxBehaviour.minDistance, maxBehaviour.maxDistance, distance)))) * relativeSpeed;
+                    float throttle = (absCosOmega * (distance <= minBehaviour.minDistance ? minBehaviour.minDistanceThrottle : distance > minBehaviour.maxDistance ? 0f : Mathf.Lerp(minBehaviour.minDistanceThrottle, minBehaviour.maxDistanceThrottle, Mathf.InverseLerp(minBehaviour.minDistance, minBehaviour.maxDistance, distance))) + absCosTheta * (distance <= maxBehaviour.minDistance ? maxBehaviour.minDistanceThrottle : distance > maxBehaviour.maxDistance ? 0f : Mathf.Lerp(maxBehaviour.minDistanceThrottle, maxBehaviour.maxDistanceThrottle, Mathf.InverseLerp(maxBehaviour.minDistance, maxBehaviour.maxDistance, distance)))) * rayWeight;
+                    float brake = (absCosOmega * (distance <= minBehaviour.minDistance ? minBehaviour.minDistanceBrake : distance > minBehaviour.maxDistance ? 0f : Mathf.Lerp(minBehaviour.minDistanceBrake, minBehaviour.maxDistanceBrake, Mathf.InverseLerp(minBehaviour.minDistance, minBehaviour.maxDistance, distance))) + absCosTheta * (distance <= maxBehaviour.minDistance ? maxBehaviour.minDistanceBrake : distance > maxBehaviour.maxDistance ? 0f : Mathf.Lerp(maxBehaviour.minDistanceBrake, maxBehaviour.maxDistanceBrake, Mathf.InverseLerp(maxBehaviour.minDistance, maxBehaviour.maxDistance, distance)))) * rayWeight;
+                    float steering = (Mathf.Sign(cosTheta) * absCosOmega * (distance <= minBehaviour.minDistance ? minBehaviour.minDistanceSteer : distance > minBehaviour.maxDistance ? 0f : Mathf.Lerp(minBehaviour.minDistanceSteer, minBehaviour.maxDistanceSteer, Mathf.InverseLerp(minBehaviour.minDistance, minBehaviour.maxDistance, distance))) + cosTheta * (distance <= maxBehaviour.minDistance ? maxBehaviour.minDistanceSteer : distance > maxBehaviour.maxDistance ? 0f : Mathf.Lerp(maxBehaviour.minDistanceSteer, maxBehaviour.maxDistanceSteer, Mathf.InverseLerp(maxBehaviour.minDistance, maxBehaviour.maxDistance, distance)))) * rayWeight;
 
                     // Below a small speed threshold the ray corrections are switched off, and they
                     // fade in from half strength up to full strength.
@@ -1140,7 +1139,7 @@ public class ProRacingAI
                 }
                 else
                 {
-                    Debug.DrawLine(position, _forward, Color.yellow);
+                    Debug.DrawLine(position, rayEnd, Color.yellow);
                 }
             }
         }
@@ -1308,10 +1307,10 @@ public class ProRacingAI
         Rigidbody[] bodies = UnityEngine.Object.FindObjectsOfType(typeof(Rigidbody)) as Rigidbody[];
         foreach (Rigidbody r in bodies)
         {
-            VehicleInterface VehicleInterface = GetVehicleInterface(r);
-            if (VehicleInterface != null)
+            VehicleInterface vehicleInterface = GetVehicleInterface(r);
+            if (vehicleInterface != null)
             {
-                return VehicleInterface;
+                return vehicleInterface;
             }
         }
         return null;
@@ -1322,20 +1321,20 @@ public class ProRacingAI
         Rigidbody[] bodies = UnityEngine.Object.FindObjectsOfType(typeof(Rigidbody)) as Rigidbody[];
         foreach (Rigidbody r in bodies)
         {
-            VehicleInterface VehicleInterface = GetVehicleInterface(r);
-            if (VehicleInterface != null)
+            VehicleInterface vehicleInterface = GetVehicleInterface(r);
+            if (vehicleInterface != null)
             {
-                list.Add(VehicleInterface);
+                list.Add(vehicleInterface);
             }
         }
         return list;
     }
     public static ProRacingAI GetProRacingAI(Rigidbody rigidbody)
     {
-        VehicleInterface VehicleInterface = GetVehicleInterface(rigidbody);
-        if (VehicleInterface != null)
+        VehicleInterface vehicleInterface = GetVehicleInterface(rigidbody);
+        if (vehicleInterface != null)
         {
-            return VehicleInterface.GetProRacingAI();
+            return vehicleInterface.GetProRacingAI();
         }
         return null;
     }
@@ -1346,10 +1345,10 @@ public class ProRacingAI
             Component[] components = rigidbody.GetComponents<Component>();
             foreach (Component c in components)
             {
-                VehicleInterface VehicleInterface = (c as VehicleInterface);
-                if (VehicleInterface != null)
+                VehicleInterface vehicleInterface = (c as VehicleInterface);
+                if (vehicleInterface != null)
                 {
-                    return VehicleInterface;
+                    return vehicleInterface;
                 }
             }
         }
