@@ -43,7 +43,7 @@ public class MobilePlayerInput
 		{
 			var touch = Input.GetTouch(i);
 			
-			if (touch.phase != TouchPhase.Ended  &&  throttleButton != null  &&  throttleButton.HitTest((Vector3)touch.position))
+			if (touch.phase != TouchPhase.Ended  &&  throttleButton != null  &&  throttleButton.HitTest(touch.position))
 			{
 				throttle = 1f;
 				var color = throttleButton.color;
@@ -51,7 +51,7 @@ public class MobilePlayerInput
 				throttleButton.color = color;
 			}
 			
-			if (touch.phase != TouchPhase.Ended  &&  brakeButton != null  &&  brakeButton.HitTest((Vector3)touch.position))
+			if (touch.phase != TouchPhase.Ended  &&  brakeButton != null  &&  brakeButton.HitTest(touch.position))
 			{
 				brake = 1f;
 				var color = brakeButton.color;
@@ -59,7 +59,7 @@ public class MobilePlayerInput
 				brakeButton.color = color;
 			}
 			
-			if (touch.phase != TouchPhase.Ended  &&  handbrakeButton != null  &&  handbrakeButton.HitTest((Vector3)touch.position))
+			if (touch.phase != TouchPhase.Ended  &&  handbrakeButton != null  &&  handbrakeButton.HitTest(touch.position))
 			{
 				handbrake = 1f;
 				var color = handbrakeButton.color;

@@ -1083,7 +1083,7 @@ public class ProRacingAI
                     rayEnd.y = position.y;
                 }
                 Vector3 forward = (rayEnd - position).normalized;
-                LayerMask mask = (int)raycast.otherVehiclesLayers | (int)raycast.otherObstaclesLayers;
+                LayerMask mask = raycast.otherVehiclesLayers | raycast.otherObstaclesLayers;
                 RaycastHit hit;
                 if ((raycast.raycastRadius <= float.Epsilon && Physics.Raycast(position, forward, out hit, raycast.raycastMaxDistance, mask)) || (raycast.raycastRadius > float.Epsilon && Physics.SphereCast(position, raycast.raycastRadius, forward, out hit, raycast.raycastMaxDistance, mask)))
                 {
