@@ -43,10 +43,10 @@ public class BaseCheckpoint : MonoBehaviour {
             checkedTransform = checkedTransform.parent;
         }
         VehicleInterface vehicle = ProRacingAI.GetVehicleInterface(attachedRigidbody);
-        Collider otherCollider = GetComponent<Collider>();
+        Collider checkpointCollider = GetComponent<Collider>();
         // Non-vehicle colliders are ignored.
-        if (otherCollider != null && vehicle != null) {
-            BaseCheckpointManager.instance.RegisterCheckpoint(vehicle, otherCollider);
+        if (checkpointCollider != null && vehicle != null) {
+            BaseCheckpointManager.instance.RegisterCheckpoint(vehicle, checkpointCollider);
         }
     }
 }
